@@ -42,7 +42,7 @@ namespace UnityEngine
 
         public void Rotate(float xAngle, float yAngle, float zAngle)
         {
-            this.Angles = new Vector3(this.Angles.x + xAngle, this.Angles.y + yAngle, this.Angles.z + zAngle);
+            this.Angles = this.Angles + new Vector3(xAngle, yAngle, zAngle);
         }
     }
 
@@ -64,6 +64,12 @@ namespace UnityEngine
             get { return new Vector3(0, -1, 0); }
         }
 
+        // Host side: sums rotations and forces
+        public static Vector3 operator +(Vector3 a, Vector3 b)
+        {
+            return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+        }
+
         public static Vector3 operator *(Vector3 a, float d)
         {
             return new Vector3(a.x * d, a.y * d, a.z * d);
@@ -82,7 +88,7 @@ namespace UnityEngine
 
         public void AddRelativeForce(Vector3 force)
         {
-            this.Total_Force = new Vector3(this.Total_Force.x + force.x, this.Total_Force.y + force.y, this.Total_Force.z + force.z);
+            this.Total_Force = this.Total_Force + force;
         }
     }
 
