@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 
@@ -28,7 +29,7 @@ namespace SyveTec
 
         // Auto Burn
         bool AutoBurn_Enabled = false;
-        float AutoBurn_Time = 0.0f; //end Time of the burn
+        double AutoBurn_Time = 0.0; //end Time of the burn
 
 
         // UI
@@ -174,7 +175,7 @@ namespace SyveTec
         /// The argument is an absolute universal end time, not a duration. Calls are ignored while
         /// a burn runs, so the callback is never subscribed twice.
         /// </summary>
-        public void AutoBurn_Engage(float seconds)
+        public void AutoBurn_Engage(double seconds)
         {
             if (AutoBurn_Enabled == false)
             {
@@ -321,16 +322,17 @@ namespace SyveTec
                     else
                     {
                         // The input is seconds from now: "5.00" pressed at UT 1000 ends the burn
-                        // at UT 1005. Text that fails to parse starts nothing.
-                        if (float.TryParse(Engineer_Assist_Lock.Auto_Burn_Input, out TempB2))
+                        // at UT 1005. The dot is the decimal point in every locale. Text that
+                        // fails to parse starts nothing.
+                        if (float.TryParse(Engineer_Assist_Lock.Auto_Burn_Input, NumberStyles.Float, CultureInfo.InvariantCulture, out TempB2))
                         {
 
-                             AutoBurn_Engage(float.Parse(Engineer_Assist_Lock.Auto_Burn_Input) + (float)Planetarium.GetUniversalTime()); 
+                             AutoBurn_Engage(TempB2 + Planetarium.GetUniversalTime()); 
                         }
                         else if (int.TryParse(Engineer_Assist_Lock.Auto_Burn_Input, out TempB))
                         {
 
-                            AutoBurn_Engage(int.Parse(Engineer_Assist_Lock.Auto_Burn_Input) + (float)Planetarium.GetUniversalTime());
+                            AutoBurn_Engage(int.Parse(Engineer_Assist_Lock.Auto_Burn_Input) + Planetarium.GetUniversalTime());
                         }
                     }
                 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -125,13 +126,19 @@ namespace SyveTec
             Assert.NotEmpty(Example.GUI_Pass(other));
         }
 
-        [Fact]
-        public void Auto_Burn_Holds_Full_Throttle_Until_The_End_Time()
+        // A long save's universal time, and a locale with a comma as decimal separator
+        [Theory]
+        [InlineData(1000, "")]
+        [InlineData(50000000, "")]
+        [InlineData(1000, "de-DE")]
+        public void Auto_Burn_Holds_Full_Throttle_Until_The_End_Time(double start, string culture)
         {
+            CultureInfo.CurrentCulture = new CultureInfo(culture);
+            Planetarium.Universal_Time = start;
             Open_Window();
             Click_Auto_Burn();
-            Assert.Equal(1f, Example.Control_Frame(this.Ship, 1004.5));
-            Assert.Equal(0f, Example.Control_Frame(this.Ship, 1005));
+            Assert.Equal(1f, Example.Control_Frame(this.Ship, start + 4.5));
+            Assert.Equal(0f, Example.Control_Frame(this.Ship, start + 5));
             Assert.Null(this.Ship.OnFlyByWire);
         }
 
