@@ -311,8 +311,8 @@ namespace SyveTec
 
                 if (GUILayout.Button("Auto Burn", GUILayout.Width(90.0f)))
                 {
-                    int TempB= 0;
-                    float TempB2 = 0;
+                    int Whole_Burn_Seconds = 0;
+                    float Burn_Seconds = 0;
                     if (AutoBurn_Enabled)
                     {
                         // This only clears the flag. Throttle cut and unsubscription happen on the
@@ -324,15 +324,15 @@ namespace SyveTec
                         // The input is seconds from now: "5.00" pressed at UT 1000 ends the burn
                         // at UT 1005. The dot is the decimal point in every locale. Text that
                         // fails to parse starts nothing.
-                        if (float.TryParse(Engineer_Assist_Lock.Auto_Burn_Input, NumberStyles.Float, CultureInfo.InvariantCulture, out TempB2))
+                        if (float.TryParse(Engineer_Assist_Lock.Auto_Burn_Input, NumberStyles.Float, CultureInfo.InvariantCulture, out Burn_Seconds))
                         {
 
-                             AutoBurn_Engage(TempB2 + Planetarium.GetUniversalTime()); 
+                            AutoBurn_Engage(Burn_Seconds + Planetarium.GetUniversalTime());
                         }
-                        else if (int.TryParse(Engineer_Assist_Lock.Auto_Burn_Input, out TempB))
+                        else if (int.TryParse(Engineer_Assist_Lock.Auto_Burn_Input, out Whole_Burn_Seconds))
                         {
 
-                            AutoBurn_Engage(int.Parse(Engineer_Assist_Lock.Auto_Burn_Input) + Planetarium.GetUniversalTime());
+                            AutoBurn_Engage(Whole_Burn_Seconds + Planetarium.GetUniversalTime());
                         }
                     }
                 }
